@@ -3,6 +3,7 @@ using System.Data;
 using System.Collections.Generic;
 using System.Linq;
 using FirebirdSql.Data.FirebirdClient;
+using GalneLor;
 
 namespace RenleTec
 {
