@@ -11,7 +11,7 @@ namespace RenleTec
     /// Every query method starts from LastError and overwrites it only on failure. An earlier error
     /// is therefore returned by later successful calls until SetLastError resets it.
     /// </summary>
-    class DBQATableService
+    public class DBQATableService
     {
         public struct QAData_t
         {
