@@ -94,6 +94,7 @@ namespace Tests
                 DBQATableService.QAData_t qaData = new DBQATableService.QAData_t();
                 Assert.Equal(DBQATableService.QAServiceResult.Success, service.ReadQAData(3, ref qaData, null, true));
                 Assert.Equal(new object[] { 3, @"מה השעה?", @"שמונה בבוקר" }, new object[] { qaData.ID, qaData.QUESTION, qaData.ANSWER });
+                Assert.Equal(3, service.GetQID());
 
                 Assert.Equal(DBQATableService.QAServiceResult.ReadQADataError, service.ReadQAData(4, ref qaData, null, true));
                 Assert.Equal(DBQATableService.QAServiceResult.ReadQADataError, service.ReadQAData(1, ref qaData, null, true));
@@ -132,6 +133,9 @@ namespace Tests
             memTable.Rows[0].Delete();
             service.SetMemTableFieldValue(@"Action", (int)ConstDef.RowState.Types.Update);
             Assert.Equal((int)ConstDef.RowState.Types.Update, memTable.Rows[1].Field<int>(@"Action"));
+            service.SetMemTableFieldValue(@"ID", 12m);
+            service.SetMemTableFieldValue(@"QUESTION", @"q12");
+            Assert.Equal(new object[] { 12, @"q12" }, new object[] { memTable.Rows[1].Field<int>(@"ID"), memTable.Rows[1].Field<string>(@"QUESTION") });
 
             service.ClearQAData(ref qaData);
             Assert.Equal(new object[] { ConstDef.RowState.Types.None, 0, @"", @"" }, new object[] { qaData.Action, qaData.ID, qaData.QUESTION, qaData.ANSWER });

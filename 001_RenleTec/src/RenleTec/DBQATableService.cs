@@ -94,6 +94,7 @@ namespace RenleTec
             QAData.ID                   = dataRow.Field<int>("ID");
             QAData.QUESTION             = dataRow.Field<String>("QUESTION");
             QAData.ANSWER               = dataRow.Field<String>("ANSWER");
+            this.QAData = QAData;
         }
 
         public QAServiceResult ReadQADataFromMemTable(int MemTableRowID, ref QAData_t QAData)
@@ -167,7 +168,8 @@ namespace RenleTec
         {
             foreach (DataRow dataRow in memTable.Rows)
             {
-                dataRow.SetField<decimal>(fieldName, fieldValue);
+                if (dataRow.RowState != DataRowState.Deleted)
+                    dataRow.SetField<decimal>(fieldName, fieldValue);
             }
         }
 
@@ -175,7 +177,8 @@ namespace RenleTec
         {
             foreach (DataRow dataRow in memTable.Rows)
             {
-                dataRow.SetField<string>(fieldName, fieldValue);
+                if (dataRow.RowState != DataRowState.Deleted)
+                    dataRow.SetField<string>(fieldName, fieldValue);
             }
         }
 
@@ -298,20 +301,26 @@ namespace RenleTec
             int count = 0;
             QAServiceResult _QAServiceResult = LastError;
             // Returns the highest ID, not a row count: IDs 1, 2 and 5 give 5. On an empty table
-            // MAX yields NULL, the cast throws, and 0 is returned after logging.
+            // MAX yields NULL and 0 is returned; a failure is logged, sets ReadQADataError and
+            // also returns 0.
             FbCommand dbComm = new FbCommand(String.Format(@"SELECT MAX(""ID"") FROM ""QA"""), _dbConn, dbTran);
            
             try
             {
-                count = (int)dbComm.ExecuteScalar();
+                object maxID = dbComm.ExecuteScalar();
+                if (maxID != DBNull.Value)
+                    count = (int)maxID;
             }
             catch (Exception ex)
             {
                 ZALRORIOUtils.AddToLog(ex.Message, @"E");
+                _QAServiceResult = QAServiceResult.ReadQADataError;
             }
             finally
             {
             }
+            dbComm.Dispose();
+            LastError = _QAServiceResult;
             return count;
         }
 
