@@ -80,36 +80,36 @@ namespace GalneLor
                 // so later calls on the same command skip it.
                 if (needToAddWhereSqlStatement)
                 {
-                    ((FbCommand)dataAdapter.SelectCommand).CommandText += " WHERE ";
+                    dataAdapter.SelectCommand.CommandText += " WHERE ";
                     needToAddWhereSqlStatement = false;
                 }
                 // The connector is written only when the caller has asked for one and it isn't
                 // blank; the flag is cleared once it is used.
                 if (needToAddAndOrSqlStatement && DataExist(andOrSqlStatement))
                 {
-                    ((FbCommand)dataAdapter.SelectCommand).CommandText += string.Format(" {0} ",andOrSqlStatement.Trim());
+                    dataAdapter.SelectCommand.CommandText += string.Format(" {0} ",andOrSqlStatement.Trim());
                     needToAddAndOrSqlStatement = false;
                 }
                 if (equals)
                 {
-                    ((FbCommand)dataAdapter.SelectCommand).CommandText += string.Format("  (\"{0}\" LIKE '%{1}%')",
+                    dataAdapter.SelectCommand.CommandText += string.Format("  (\"{0}\" LIKE '%{1}%')",
                         fieldName, fromValue.Replace("'", "''"));
                 }
                 else
                 {
                     if (fromExist && toExist)
                     {
-                        ((FbCommand)dataAdapter.SelectCommand).CommandText += string.Format("  ((\"{0}\" >= @from{0}) AND (\"{0}\" <= @to{0}))",fieldName);
+                        dataAdapter.SelectCommand.CommandText += string.Format("  ((\"{0}\" >= @from{0}) AND (\"{0}\" <= @to{0}))",fieldName);
                     }
                     else
                         if (fromExist)
                         {
-                            ((FbCommand)dataAdapter.SelectCommand).CommandText += string.Format("  (\"{0}\" >= @from{0})",fieldName);
+                            dataAdapter.SelectCommand.CommandText += string.Format("  (\"{0}\" >= @from{0})",fieldName);
                         }
                         else
                             if (toExist)
                             {
-                                ((FbCommand)dataAdapter.SelectCommand).CommandText += string.Format("  (\"{0}\" <= @to{0})",fieldName);
+                                dataAdapter.SelectCommand.CommandText += string.Format("  (\"{0}\" <= @to{0})",fieldName);
                             }
                     if (fromExist)
                     {
@@ -145,15 +145,15 @@ namespace GalneLor
                     toValue = fromValue;
                 if (needToAddWhereSqlStatement)
                 {
-                    ((FbCommand)dataAdapter.SelectCommand).CommandText += " WHERE ";
+                    dataAdapter.SelectCommand.CommandText += " WHERE ";
                     needToAddWhereSqlStatement = false;
                 }
                 if (needToAddAndOrSqlStatement && DataExist(andOrSqlStatement))
                 {
-                    ((FbCommand)dataAdapter.SelectCommand).CommandText += " " + andOrSqlStatement.Trim() + " ";
+                    dataAdapter.SelectCommand.CommandText += " " + andOrSqlStatement.Trim() + " ";
                     needToAddAndOrSqlStatement = false;
                 }
-                ((FbCommand)dataAdapter.SelectCommand).CommandText += string.Format("  ((\"{0}\" >= @from{0}) AND (\"{0}\" <= @to{0}))", fieldName);
+                dataAdapter.SelectCommand.CommandText += string.Format("  ((\"{0}\" >= @from{0}) AND (\"{0}\" <= @to{0}))", fieldName);
                 dataAdapter.SelectCommand.Parameters.Add("@from" + fieldName, FbDbType.Date);
                 dataAdapter.SelectCommand.Parameters.Add("@to" + fieldName, FbDbType.Date);
                 dataAdapter.SelectCommand.Parameters["@from" + fieldName].Value = fromValue;
@@ -178,15 +178,15 @@ namespace GalneLor
                     toValue = fromValue;
                 if (needToAddWhereSqlStatement)
                 {
-                    ((FbCommand)dataAdapter.SelectCommand).CommandText += " WHERE ";
+                    dataAdapter.SelectCommand.CommandText += " WHERE ";
                     needToAddWhereSqlStatement = false;
                 }
                 if (needToAddAndOrSqlStatement && DataExist(andOrSqlStatement))
                 {
-                    ((FbCommand)dataAdapter.SelectCommand).CommandText += " " + andOrSqlStatement.Trim() + " ";
+                    dataAdapter.SelectCommand.CommandText += " " + andOrSqlStatement.Trim() + " ";
                     needToAddAndOrSqlStatement = false;
                 }
-                ((FbCommand)dataAdapter.SelectCommand).CommandText += string.Format("  ((\"{0}\" >= @from{0}) AND (\"{0}\" <= @to{0}))", fieldName);
+                dataAdapter.SelectCommand.CommandText += string.Format("  ((\"{0}\" >= @from{0}) AND (\"{0}\" <= @to{0}))", fieldName);
                 dataAdapter.SelectCommand.Parameters.Add("@from" + fieldName, FbDbType.Integer);
                 dataAdapter.SelectCommand.Parameters.Add("@to" + fieldName, FbDbType.Integer);
                 dataAdapter.SelectCommand.Parameters["@from" + fieldName].Value = fromValue;
@@ -209,15 +209,15 @@ namespace GalneLor
                     toValue = fromValue;
                 if (needToAddWhereSqlStatement)
                 {
-                    ((FbCommand)dataAdapter.SelectCommand).CommandText += " WHERE ";
+                    dataAdapter.SelectCommand.CommandText += " WHERE ";
                     needToAddWhereSqlStatement = false;
                 }
                 if (needToAddAndOrSqlStatement && DataExist(andOrSqlStatement))
                 {
-                    ((FbCommand)dataAdapter.SelectCommand).CommandText += " " + andOrSqlStatement.Trim() + " ";
+                    dataAdapter.SelectCommand.CommandText += " " + andOrSqlStatement.Trim() + " ";
                     needToAddAndOrSqlStatement = false;
                 }
-                ((FbCommand)dataAdapter.SelectCommand).CommandText += string.Format("  ((\"{0}\" >= @from{0}) AND (\"{0}\" <= @to{0}))", fieldName);
+                dataAdapter.SelectCommand.CommandText += string.Format("  ((\"{0}\" >= @from{0}) AND (\"{0}\" <= @to{0}))", fieldName);
                 dataAdapter.SelectCommand.Parameters.Add("@from" + fieldName, FbDbType.Decimal);
                 dataAdapter.SelectCommand.Parameters.Add("@to" + fieldName, FbDbType.Decimal);
                 dataAdapter.SelectCommand.Parameters["@from" + fieldName].Value = fromValue;
