@@ -258,8 +258,7 @@ namespace GalneLor
             // The stream is left open because Image.FromStream needs it for as long as the image
             // is used.
             System.IO.MemoryStream ms = new System.IO.MemoryStream(byteArrayIn);
-            System.Drawing.Image returnImage = System.Drawing.Image.FromStream(ms);
-            return returnImage;
+            return System.Drawing.Image.FromStream(ms);
         }
 
         internal static string getHebrewDate(DateTime date, bool addDayOfWeek)
